@@ -67,6 +67,10 @@ namespace KNmParssBD.Tests
             Assert.Equal("[Ana, Luis]", server.AS_GetRecords("Clientes", -1, out recsOut, 0, null, ref param, ref ownerData));
             Assert.Equal(2, recsOut);
             Assert.Equal("", param);
+            param = new object[] { "p" };
+            server.AS_GetRecords("Clientes", 1, out recsOut, 0, "q", ref param, ref ownerData);
+            Assert.Equal(1, recsOut);
+            Assert.Equal("", param);
         }
 
         [Fact]
