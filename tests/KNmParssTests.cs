@@ -31,10 +31,16 @@ namespace KNmParssBD.Tests
             host.Abort();
         }
 
-        KNmParss Connect(string user)
+        KNmParss Open()
         {
             KNmParss server = new KNmParss();
             server.Set_Appserver("127.0.0.1", port.ToString());
+            return server;
+        }
+
+        KNmParss Connect(string user)
+        {
+            KNmParss server = Open();
             object dataOut;
             string error;
             Assert.Equal(0, server.ProgramLogin(new object[] { user }, out dataOut, out error));
@@ -44,8 +50,7 @@ namespace KNmParssBD.Tests
         [Fact]
         public void ProgramLogin_answers_the_server_data_or_its_error()
         {
-            KNmParss server = new KNmParss();
-            server.Set_Appserver("127.0.0.1", port.ToString());
+            KNmParss server = Open();
             object dataOut;
             string error;
             Assert.Equal(0, server.ProgramLogin(new object[] { "ana" }, out dataOut, out error));
