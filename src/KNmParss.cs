@@ -21,8 +21,8 @@ namespace KNmParssBD
     public class KNmParss : IKNmParss, IAppServer, IDisposable
     {
         /// <summary>
-        /// Replaced wholesale by Set_Appserver. After a reconnect this points at a new channel and
-        /// the previous one is never closed here.
+        /// Replaced wholesale by Set_Appserver, which aborts the previous channel first, so a
+        /// reconnect leaves no channel open behind it.
         /// </summary>
         ServiceReference.IKNmParssWCF com;
         /// <summary>
@@ -64,6 +64,10 @@ namespace KNmParssBD
         {
             g_valueA = valueA;
             g_valueB = valueB;
+            if (com != null)
+            {
+                ((IClientChannel)com).Abort();
+            }
             ServiceWrapper<ServiceReference.IKNmParssWCF> Service =
                 new ServiceWrapper<ServiceReference.IKNmParssWCF>(valueA, valueB);
             com = Service.Channel;           
@@ -71,16 +75,18 @@ namespace KNmParssBD
 
 
         /// <summary>
-        /// A FaultException comes from the server and is passed on without retry. Communication and
-        /// timeout failures reconnect and retry once, and an exception from that retry escapes
-        /// without being wrapped. The order of the catches matters: FaultException derives from
-        /// CommunicationException and must come first. Sent updates may already have been applied
-        /// before a timeout, so the retry can apply them twice.
+        /// A FaultException comes from the server and is passed on without retry. Communication
+        /// failures reconnect and retry once, and an exception from that retry escapes without
+        /// being wrapped. The order of the catches matters: FaultException derives from
+        /// CommunicationException and must come first. A reply that timed out may follow a delta
+        /// the server already applied, so it is not sent again; only a timeout that comes before
+        /// the channel's own has run out, which is how a lost session can show, is retried.
         /// </summary>
         public object AS_ApplyUpdates(string ProviderName, object Delta, int MaxErrors, out int ErrorCount, ref object OwnerData)
         {
             object data;
             object data2; 
+            System.Diagnostics.Stopwatch elapsed = System.Diagnostics.Stopwatch.StartNew();
             try
             {
                 data = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
@@ -106,8 +112,12 @@ namespace KNmParssBD
                 }
                 return data;
             }
-            catch (TimeoutException)
+            catch (TimeoutException ex)
             {
+                if (elapsed.Elapsed >= ((IContextChannel)com).OperationTimeout)
+                {
+                    throw new System.Runtime.InteropServices.COMException(ex.GetType().FullName + Message);
+                }
                 InicializaServer();
                 data2 = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
                 if (data2 == null)
@@ -527,9 +537,10 @@ namespace KNmParssBD
             }
         }
         /// <summary>
-        /// Same single retry after reconnect as the record calls. The statement may already have
-        /// run on the server before a timeout, so the retry can run it a second time. A failed cast
-        /// inside the try block lands in the last catch and becomes a COMException.
+        /// Same single retry after reconnect as AS_ApplyUpdates: the statement may already have run
+        /// on the server before a timeout, so a timeout is retried only when it comes before the
+        /// channel's own has run out. A failed cast inside the try block lands in the last catch
+        /// and becomes a COMException.
         /// </summary>
         public int EjecutarSQL(object pDataIN, out object pDataOUT, out string pStError)
         {
@@ -542,6 +553,7 @@ namespace KNmParssBD
             object[] datain3;
             object[] dataout3;
             int valretorno3; 
+            System.Diagnostics.Stopwatch elapsed = System.Diagnostics.Stopwatch.StartNew();
             try
             {
                 datain = (object[])pDataIN;                
@@ -561,8 +573,12 @@ namespace KNmParssBD
                 pDataOUT = dataout2;
                 return valretorno2;
             }
-            catch (TimeoutException)
+            catch (TimeoutException ex)
             {
+                if (elapsed.Elapsed >= ((IContextChannel)com).OperationTimeout)
+                {
+                    throw new System.Runtime.InteropServices.COMException(ex.GetType().FullName + "  " + Message);
+                }
                 InicializaServer();
                 datain3 = (object[])pDataIN;
                 valretorno3 = com.EjecutarSQL(datain3, out dataout3, out pStError);

@@ -1,8 +1,10 @@
 using System;
 using System.Net;
 using System.Net.Sockets;
+using System.Reflection;
 using System.Runtime.InteropServices;
 using System.ServiceModel;
+using System.Threading;
 using KNmParssBD;
 using Xunit;
 
@@ -76,6 +78,19 @@ namespace KNmParssBD.Tests
             server.AS_GetRecords("Clientes", 1, out recsOut, 0, "q", ref param, ref ownerData);
             Assert.Equal(1, recsOut);
             Assert.Equal("", param);
+
+            // The server is held past the channel's timeout: the delta it then applies is not sent again.
+            ((IContextChannel)typeof(KNmParss).GetField("com", BindingFlags.NonPublic | BindingFlags.Instance)
+                .GetValue(server)).OperationTimeout = TimeSpan.FromSeconds(1);
+            object providers = typeof(AppServer.AppService).GetField("providers", BindingFlags.NonPublic | BindingFlags.Static)
+                .GetValue(null);
+            ManualResetEventSlim held = new ManualResetEventSlim();
+            Thread stall = new Thread(() => { lock (providers) { held.Set(); Thread.Sleep(2000); } });
+            stall.Start();
+            held.Wait();
+            Assert.Throws<COMException>(() => server.AS_ApplyUpdates("Clientes", "Eva", 0, out errorCount, ref ownerData));
+            stall.Join();
+            Assert.Equal("[Ana, Luis, Eva]", Connect("ana").AS_GetRecords("Clientes", -1, out recsOut, 0, null, ref param, ref ownerData));
         }
 
         [Fact]
