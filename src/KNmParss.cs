@@ -1,8 +1,6 @@
 #pragma warning disable 1591
 using System;
 using System.ServiceModel;
-using System.ServiceModel.Channels;
-using Microsoft.Win32;
 using System.Runtime.InteropServices;
 using KactusDiscovery;
 using Midas;
