@@ -83,7 +83,6 @@ namespace KNmParssBD
         public object AS_ApplyUpdates(string ProviderName, object Delta, int MaxErrors, out int ErrorCount, ref object OwnerData)
         {
             object data;
-            object data2; 
             System.Diagnostics.Stopwatch elapsed = System.Diagnostics.Stopwatch.StartNew();
             try
             {
@@ -117,12 +116,12 @@ namespace KNmParssBD
                     throw new System.Runtime.InteropServices.COMException(ex.GetType().FullName + Message);
                 }
                 InicializaServer();
-                data2 = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
-                if (data2 == null)
+                data = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
+                if (data == null)
                 {
                     return DBNull.Value;
                 }
-                return data2;
+                return data;
             }
             catch (Exception ex)
             {
@@ -158,8 +157,6 @@ namespace KNmParssBD
                 paramss[0] = Params;
             }
             object data;
-            object data2;
-            object data3;
             try
             {
                 data = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref paramss, ref OwnerData);
@@ -175,16 +172,16 @@ namespace KNmParssBD
             catch (CommunicationException)
             {
                 InicializaServer();
-                data2 = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref paramss, ref OwnerData);
+                data = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref paramss, ref OwnerData);
                 Params = "";
-                return data2;
+                return data;
             }
             catch (TimeoutException)
             {
                 InicializaServer();
-                data3 = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref paramss, ref OwnerData);
+                data = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref paramss, ref OwnerData);
                 Params = "";
-                return data3;
+                return data;
             }
             catch (Exception ex)
             {
@@ -490,8 +487,7 @@ namespace KNmParssBD
             try
             {
                 object[] datain = (object[])pDataIN;
-                int valretorno = com.GenerarRMT(datain);
-                return valretorno;
+                return com.GenerarRMT(datain);
             }
             catch (FaultException ex)
             {
@@ -545,12 +541,6 @@ namespace KNmParssBD
             object[] datain; 
             object[] dataout;
             int valretorno;
-            object[] datain2;
-            object[] dataout2;
-            int valretorno2;
-            object[] datain3;
-            object[] dataout3;
-            int valretorno3; 
             System.Diagnostics.Stopwatch elapsed = System.Diagnostics.Stopwatch.StartNew();
             try
             {
@@ -566,10 +556,10 @@ namespace KNmParssBD
             catch (CommunicationException)
             {
                 InicializaServer();
-                datain2 = (object[])pDataIN;
-                valretorno2 = com.EjecutarSQL(datain2, out dataout2, out pStError);
-                pDataOUT = dataout2;
-                return valretorno2;
+                datain = (object[])pDataIN;
+                valretorno = com.EjecutarSQL(datain, out dataout, out pStError);
+                pDataOUT = dataout;
+                return valretorno;
             }
             catch (TimeoutException ex)
             {
@@ -578,10 +568,10 @@ namespace KNmParssBD
                     throw new System.Runtime.InteropServices.COMException(ex.GetType().FullName + "  " + Message);
                 }
                 InicializaServer();
-                datain3 = (object[])pDataIN;
-                valretorno3 = com.EjecutarSQL(datain3, out dataout3, out pStError);
-                pDataOUT = dataout3;
-                return valretorno3;
+                datain = (object[])pDataIN;
+                valretorno = com.EjecutarSQL(datain, out dataout, out pStError);
+                pDataOUT = dataout;
+                return valretorno;
             }
             catch (Exception ex)
             {
