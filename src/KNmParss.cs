@@ -144,10 +144,7 @@ namespace KNmParssBD
                 Params = "";
             }
             object[] paramss;
-
-            // The DBNull test never changes the result, because DBNull was already replaced with
-            // "" above.
-            if (Params is object[] && !(Params is DBNull))
+            if (Params is object[])
             {
                 paramss = (object[])Params;
             }
