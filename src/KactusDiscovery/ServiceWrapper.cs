@@ -3,17 +3,17 @@ using System.ServiceModel;
 namespace KactusDiscovery
 {
     /// <summary>
-    /// Builds the channel to the application server: valueA is its host name, valueB its TCP port.
+    /// Builds the channel to the application server at the given host name and TCP port.
     /// net.tcp gives the session that the contract requires; the endpoint is named after the contract.
     /// </summary>
     public class ServiceWrapper<T>
     {
         public T Channel { get; private set; }
 
-        public ServiceWrapper(string valueA, string valueB)
+        public ServiceWrapper(string host, string port)
         {
             ChannelFactory<T> factory = new ChannelFactory<T>(new NetTcpBinding(SecurityMode.None),
-                new EndpointAddress(string.Format("net.tcp://{0}:{1}/{2}", valueA, valueB, typeof(T).Name)));
+                new EndpointAddress(string.Format("net.tcp://{0}:{1}/{2}", host, port, typeof(T).Name)));
             Channel = factory.CreateChannel();
         }
     }
