@@ -35,8 +35,8 @@ namespace KNmParssBD
         private object g_data_in;
         private object g_data_out;
         private string g_Txterror;
-        private string g_valueA;
-        private string g_valueB;
+        private string g_host;
+        private string g_port;
 
         /// <summary>
         /// Rebuilds the channel from the saved endpoint values and logs in again, since a new
@@ -46,7 +46,7 @@ namespace KNmParssBD
         /// </summary>
         private void InicializaServer()
         {
-            Set_Appserver(g_valueA, g_valueB);
+            Set_Appserver(g_host, g_port);
             if (ProgramLogin(g_data_in, out g_data_out, out g_Txterror) == 1)
             {
                 throw new System.Runtime.InteropServices.COMException(g_Txterror);
@@ -60,8 +60,8 @@ namespace KNmParssBD
         /// </summary>
         public void Set_Appserver(string valueA, string valueB)
         {
-            g_valueA = valueA;
-            g_valueB = valueB;
+            g_host = valueA;
+            g_port = valueB;
             if (com != null)
             {
                 ((IClientChannel)com).Abort();
