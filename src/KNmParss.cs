@@ -143,22 +143,22 @@ namespace KNmParssBD
             {
                 Params = "";
             }
-            object[] paramss;
+            object[] paramsArray;
             if (Params is object[])
             {
-                paramss = (object[])Params;
+                paramsArray = (object[])Params;
             }
             else
             {
-                paramss = new object[1];
-                paramss[0] = Params;
+                paramsArray = new object[1];
+                paramsArray[0] = Params;
             }
             object data;
             try
             {
-                data = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref paramss, ref OwnerData);
+                data = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref paramsArray, ref OwnerData);
                 // Params is always reset to "" after a successful call. The parameters the server
-                // sends back in paramss are never copied to the caller.
+                // sends back in paramsArray are never copied to the caller.
                 Params = "";
                 return data;
             }
@@ -169,14 +169,14 @@ namespace KNmParssBD
             catch (CommunicationException)
             {
                 InicializaServer();
-                data = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref paramss, ref OwnerData);
+                data = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref paramsArray, ref OwnerData);
                 Params = "";
                 return data;
             }
             catch (TimeoutException)
             {
                 InicializaServer();
-                data = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref paramss, ref OwnerData);
+                data = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref paramsArray, ref OwnerData);
                 Params = "";
                 return data;
             }
@@ -337,10 +337,10 @@ namespace KNmParssBD
                 g_data_in = p_data_in;
 
                 object[] data_in = (object[])p_data_in;
-                object[] data_inOut;
-                int ask = com.ProgramLogin(data_in, out data_inOut, out p_txtError);
-                p_data_out = data_inOut;
-                return ask;                
+                object[] data_out;
+                int valretorno = com.ProgramLogin(data_in, out data_out, out p_txtError);
+                p_data_out = data_out;
+                return valretorno;                
             }
             catch (FaultException ex)
             {
